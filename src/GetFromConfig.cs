@@ -131,19 +131,19 @@ namespace Wellavio.Lib.Utils
             
             // Each element below linkButtons must have key and value attributes, or a
             // NullReferenceException is thrown. The name attribute is optional.
-            var nbr = _doc.Descendants("linkButtons").Descendants().Count(); 
-            for (var i = 0; i < nbr; i++)
+            var count = _doc.Descendants("linkButtons").Descendants().Count(); 
+            for (var i = 0; i < count; i++)
             {
                 var key = _doc.Descendants("linkButtons").Descendants().ElementAt(i).Attribute("key").Value;
                 var value = _doc.Descendants("linkButtons").Descendants().ElementAt(i).Attribute("value").Value;
                 var attr = _doc.Descendants("linkButtons").Descendants().ElementAt(i).Attribute("name");
-                string nameAttribute = "";
+                string name = "";
                 if (attr != null)
-                    nameAttribute = attr.Value;
+                    name = attr.Value;
 
                 // The tuple order is name, key, value, with name set to "" when the attribute is
                 // absent.
-                var tuple = new Tuple<string, string, string>(nameAttribute, key, value);
+                var tuple = new Tuple<string, string, string>(name, key, value);
                 list.Add(tuple);
             }
             return list;
