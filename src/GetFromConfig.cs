@@ -143,8 +143,7 @@ namespace Wellavio.Lib.Utils
 
                 // The tuple order is name, key, value, with name set to "" when the attribute is
                 // absent.
-                var tuple = new Tuple<string, string, string>(name, key, value);
-                list.Add(tuple);
+                list.Add(new Tuple<string, string, string>(name, key, value));
             }
             return list;
         }
